@@ -118,18 +118,24 @@ public class Scene
 			string[] ls_part_s = ls_word.Split ('=');
 			if (Enum.TryParse (ls_word, out KeyCode le_key) && Enum.IsDefined (le_key)) {
 				le_held_s.Add (le_key);
-			} else if (ls_part_s.Length == 2 && float.TryParse (ls_part_s [1], out float lf_value)
-			           && new[] { "Axis1", "Axis3", "Axis4", "speed", "hit" }.Contains (ls_part_s [0])) {
-				if (ls_part_s [0] == "speed") {
-					_m_fSpeed = lf_value;
-				} else if (ls_part_s [0] == "hit") {
-					lf_hit = lf_value;
-				} else {
-					Input.SetAxis (ls_part_s [0], lf_value);
-				}
-			} else {
-				Console.Error.WriteLine ("skipped unknown input: " + ls_word);
+				continue;
 			}
+			if (ls_part_s.Length == 2 && float.TryParse (ls_part_s [1], out float lf_value)) {
+				switch (ls_part_s [0]) {
+					case "speed":
+						_m_fSpeed = lf_value;
+						continue;
+					case "hit":
+						lf_hit = lf_value;
+						continue;
+					case "Axis1":
+					case "Axis3":
+					case "Axis4":
+						Input.SetAxis (ls_part_s [0], lf_value);
+						continue;
+				}
+			}
+			Console.Error.WriteLine ("skipped unknown input: " + ls_word);
 		}
 
 		Input.NextFrame (le_held_s);
