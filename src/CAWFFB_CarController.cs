@@ -341,15 +341,14 @@ namespace renvivo
 				}
 
 				// ブレーキ
+				float	lf_pair_brake;
 				if (lt_wheel.bAccel) {
-					// lf_brake is reduced in place, so each wheel pair gets a fraction of the
-					// previous pair's value, not of the full input.
-					lf_brake = lf_brake * 0.6f;
+					lf_pair_brake = lf_brake * 0.6f;
 				} else {
-					lf_brake = lf_brake * 0.4f;
+					lf_pair_brake = lf_brake * 0.4f;
 				}
-				lt_wheel.cWheel_Left.brakeTorque = lf_brake;
-				lt_wheel.cWheel_Right.brakeTorque = lf_brake;
+				lt_wheel.cWheel_Left.brakeTorque = lf_pair_brake;
+				lt_wheel.cWheel_Right.brakeTorque = lf_pair_brake;
 
 
 				// タイヤ位置を移動
@@ -408,8 +407,9 @@ namespace renvivo
 			// レイを求めて取得する
 			if (Physics.Raycast (new Ray (inv_pos, inv_dir), out lt_hit, inf_distance, li_layer)) {
 				int			li_submesh = -1;
-				// Only a MeshCollider yields a mesh and triangle index here.
-				Mesh		lc_mesh = (lt_hit.collider as MeshCollider).sharedMesh;
+				// Only a MeshCollider yields a mesh and triangle index here; any other collider gives no material.
+				MeshCollider	lc_mesh_collider = lt_hit.collider as MeshCollider;
+				Mesh		lc_mesh = lc_mesh_collider ? lc_mesh_collider.sharedMesh : null;
 				if (lc_mesh) {
 					int		li_triangle = lt_hit.triangleIndex;
 					if (li_triangle >= 0) {

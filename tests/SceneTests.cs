@@ -53,7 +53,7 @@ public class SceneTests
 		Assert.Equal (new[] { 4000f, 4000f, 0f, 0f }, Wheels (lc_scene, w => w.motorTorque));
 		Run (lc_scene, "DownArrow Space");
 		Assert.Equal (new[] { -4000f, -4000f, 0f, 0f }, Wheels (lc_scene, w => w.motorTorque));
-		Assert.Equal (new[] { 600f, 600f, 240f, 240f }, Wheels (lc_scene, w => w.brakeTorque));
+		Assert.Equal (new[] { 600f, 600f, 400f, 400f }, Wheels (lc_scene, w => w.brakeTorque));
 	}
 
 	[Fact]
@@ -63,7 +63,7 @@ public class SceneTests
 		Run (lc_scene, "Axis1=0.5 Axis3=0 Axis4=0");
 		Assert.Equal (new[] { 20f, 20f, 0f, 0f }, Wheels (lc_scene, w => w.steerAngle));
 		Assert.Equal (new[] { 2000f, 2000f, 0f, 0f }, Wheels (lc_scene, w => w.motorTorque));
-		Assert.Equal (new[] { 300f, 300f, 120f, 120f }, Wheels (lc_scene, w => w.brakeTorque));
+		Assert.Equal (new[] { 300f, 300f, 200f, 200f }, Wheels (lc_scene, w => w.brakeTorque));
 		Run (lc_scene, "LeftArrow");
 		Assert.Equal (new[] { -40f, -40f, 0f, 0f }, Wheels (lc_scene, w => w.steerAngle));
 	}
