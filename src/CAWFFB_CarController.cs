@@ -102,7 +102,7 @@ namespace renvivo
 		float					_m_fTorque = 0f;				// トルク
 		float					_m_fViscosity = 0f;				// 粘性
 		float					_m_fVibration_Power = 0f;		// 振動パワー
-		float					_m_fVibration_freq = 0f;		// 振動周波数
+		float					_m_fVibration_Freq = 0f;		// 振動周波数
 		float					_m_fWall_Vibration = 0f;		// 壁の衝撃による力
 		float					_m_fWall_Power = 0;				// 壁の衝撃力
 		float					_m_fWall_Time = 0;				// 壁にあだったあとの経過時間
@@ -112,7 +112,7 @@ namespace renvivo
 		/// </summary>
 		float					_M_F_WALL_IMPULSE = 5000f;		// 壁のインパルスの最大
 		float					_M_F_WALL_TIME = 1.5f;			// 壁の力の出る時間
-		float					_M_F_WALL_POWE_MAX = 0.7f;		// 壁の力の最大値
+		float					_M_F_WALL_POWER_MAX = 0.7f;		// 壁の力の最大値
 		float					_M_F_WALL_FREQ = 0.15f;			// 壁の力の周波数
 
 		[DllImport ("AWForceFeedBack")]
@@ -248,8 +248,8 @@ namespace renvivo
 
 			// 車の速度に応じての振動
 			if (_m_fWall_Vibration > 0.01) {
-				_m_fVibration_Power = _m_fWall_Vibration * _M_F_WALL_POWE_MAX;
-				_m_fVibration_freq = _M_F_WALL_FREQ;
+				_m_fVibration_Power = _m_fWall_Vibration * _M_F_WALL_POWER_MAX;
+				_m_fVibration_Freq = _M_F_WALL_FREQ;
 			} else {
 				lf_speed = _m_fCar_Speed;
 				if (lf_speed > 50f) {
@@ -260,21 +260,21 @@ namespace renvivo
 				switch (_m_iVibration) {
 					case 0:
 						_m_fVibration_Power = 0f;
-						_m_fVibration_freq = 0f;
+						_m_fVibration_Freq = 0f;
 						break;
 					case 1:
 						_m_fVibration_Power = 0.3f * lf_speed;
-						_m_fVibration_freq = 0.05f;
+						_m_fVibration_Freq = 0.05f;
 						break;
 					case 2:
 						_m_fVibration_Power = 0.5f * lf_speed;
-						_m_fVibration_freq = 0.1f;
+						_m_fVibration_Freq = 0.1f;
 						break;
 				}
 			}
-			_m_cT_Vibration.text = "Vibration: Power:" + _m_fVibration_Power.ToString ("0.000") + "  Freq:" + _m_fVibration_freq.ToString ("0.000");
+			_m_cT_Vibration.text = "Vibration: Power:" + _m_fVibration_Power.ToString ("0.000") + "  Freq:" + _m_fVibration_Freq.ToString ("0.000");
 			if (_m_bAWFFB_Create) {
-				AWFFB_SetVibration(_m_fVibration_Power, _m_fVibration_freq);
+				AWFFB_SetVibration(_m_fVibration_Power, _m_fVibration_Freq);
 			}
 		}
 
