@@ -74,7 +74,7 @@ namespace renvivo
 
 		private Rigidbody		_m_cRb_Car;						// RigidBody
 		private int				_m_iVibration;					// 振動タイプ
-		private Material[]		_m_cM_Tire_s = new Material[4];	// タイヤに乗っているもののマテリアル
+		private Material[]		_m_cM_Tire_s = new Material[(int)_E_TIRE.COUNT];	// タイヤに乗っているもののマテリアル
 
 		/// <summary>
 		/// Order must match _m_cGo_Tire_s, _m_cT_Material_s and _m_cTire_Text_s, which are all
@@ -172,7 +172,7 @@ namespace renvivo
 			_m_cT_Speed.text = "Speed: "  + _m_fCar_Speed.ToString("000") + " km/h  AutoCenter_Off:" + _m_bAutoCenter_Off.ToString();
 
 			// タイヤの下のマテリアルを取得
-			_m_iVibration = 0;
+			_m_iVibration = (int)_E_MATERIAL.ROAD;
 			for (int i = 0; i < (int)_E_TIRE.COUNT; i++) {
 				Vector3	av_pos = _m_cGo_Tire_s[i].transform.position;
 				// Rays go 10 down from each tyre object, hitting only the map layer.
@@ -255,18 +255,18 @@ namespace renvivo
 				if (lf_speed > 50f) {
 					lf_speed = 50f;
 				}
-				// Ground vibration scales with speed up to 50 km/h; road (0) gives none.
+				// Ground vibration scales with speed up to 50 km/h; road gives none.
 				lf_speed /= 50.0f;
 				switch (_m_iVibration) {
-					case 0:
+					case (int)_E_MATERIAL.ROAD:
 						_m_fVibration_Power = 0f;
 						_m_fVibration_Freq = 0f;
 						break;
-					case 1:
+					case (int)_E_MATERIAL.GRASS:
 						_m_fVibration_Power = 0.3f * lf_speed;
 						_m_fVibration_Freq = 0.05f;
 						break;
-					case 2:
+					case (int)_E_MATERIAL.SAND:
 						_m_fVibration_Power = 0.5f * lf_speed;
 						_m_fVibration_Freq = 0.1f;
 						break;
