@@ -64,7 +64,7 @@ namespace renvivo
 		// Update is called once per frame
 		void Update ()
 		{
-			if (Input.GetKey (KeyCode.LeftControl) || Input.GetKey ((KeyCode.RightControl))) {
+			if (Input.GetKey (KeyCode.LeftControl) || Input.GetKey (KeyCode.RightControl)) {
 				// トルクを変更
 				if (Input.GetKeyDown (KeyCode.Alpha0)) {
 					_m_bTorque_Active = false;
@@ -90,7 +90,7 @@ namespace renvivo
 						}
 					}
 				}
-			} else if (Input.GetKey (KeyCode.LeftShift) || Input.GetKey ((KeyCode.RightShift))) {
+			} else if (Input.GetKey (KeyCode.LeftShift) || Input.GetKey (KeyCode.RightShift)) {
 				// 粘性を変更
 				if (Input.GetKeyDown (KeyCode.Alpha0)) {
 					_m_bViscosity_Active = false;
