@@ -90,8 +90,8 @@ namespace renvivo
 		}
 
 		/// <summary>
-		/// Every native FFB call is guarded by this flag, so the scene runs without the plugin or a
-		/// device.
+		/// Set when AWFFB_Create succeeds; the outputs and wheel axes are used only then, so the car
+		/// drives from the keys alone without a device.
 		/// </summary>
 		private bool			_m_bAWFFB_Create = false;		// FFBの作成フラグ
 		private bool			_m_bAutoCenter_Off;				// オートセンターをオフ
@@ -387,8 +387,8 @@ namespace renvivo
 			Vector3		av_pos;
 			Quaternion	aq_rot;
 			inc_collider.GetWorldPose (out av_pos, out aq_rot);
-			lc_wheel.transform.position = av_pos;
-			lc_wheel.transform.rotation = aq_rot;
+			lc_wheel.position = av_pos;
+			lc_wheel.rotation = aq_rot;
 		}
 
 		/*!
